@@ -1,0 +1,16 @@
+namespace AbcFun
+{
+#if WINDOWS || XBOX
+    static class Program
+    {
+
+        static void Main(string[] args)
+        {
+            using (AbcGame game = new AbcGame())
+            {
+                game.Run();
+            }
+        }
+    }
+#endif
+}
