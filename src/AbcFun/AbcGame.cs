@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using AbcFun.Input;
 using System.Globalization;
 using System.Threading;
@@ -137,6 +136,9 @@ namespace AbcFun
             graphics.PreferredBackBufferWidth = 1000;
             graphics.PreferredBackBufferHeight = 562;
             graphics.PreferMultiSampling = true;
+            // MonoGame asks for 32 samples, which few devices offer; 4 is widely available.
+            graphics.PreparingDeviceSettings += (sender, e) =>
+                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
             graphics.SynchronizeWithVerticalRetrace = true;
         }
 
@@ -668,11 +670,10 @@ namespace AbcFun
                 menu.Draw(gameTime);
                 return;
             }
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
             spriteBatch.Draw(bg, clientRect, Color.White);
             spriteBatch.End();
-            base.GraphicsDevice.RenderState.DepthBufferEnable = true;
-            base.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
+            base.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
 
             base.Draw(gameTime);

@@ -50,7 +50,7 @@ namespace ParticleSample
             maxRotationSpeed = MathHelper.PiOver4;
 
             // Use additive blending.
-            spriteBlendMode = SpriteBlendMode.Additive;
+            spriteBlendMode = BlendState.Additive;
 
             DrawOrder = 100;
         }

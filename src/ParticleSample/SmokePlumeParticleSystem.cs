@@ -53,7 +53,7 @@ namespace ParticleSample
             maxRotationSpeed = MathHelper.PiOver4 / 2.0f;
 
             // Set the SpriteBlendMode to AlphaBlend
-            spriteBlendMode = SpriteBlendMode.AlphaBlend;
+            spriteBlendMode = BlendState.AlphaBlend;
 
             // Set the DrawOrder to 100
             DrawOrder = 100;
