@@ -3,7 +3,6 @@
 // transforms the game hands it and draws nothing.
 using System;
 using System.Collections.Generic;
-using Microsoft.Xna.Framework;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {

@@ -2,7 +2,6 @@
 // which cannot be had here. Nobody can sign in, so the game stays a trial and the marketplace
 // refuses; only a test may switch to the full version through Guide.SimulateTrialMode.
 using System;
-using Microsoft.Xna.Framework;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ParticleSample;
 using Xunit;
@@ -25,11 +26,16 @@ namespace AbcFun.Tests
         private static readonly MethodInfo runThreadWork = typeof(Game).Assembly
             .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
-        public readonly AbcGame Game = new AbcGame();
+        public readonly AbcGame Game;
         private readonly List<Keys> keys;
 
         public Player()
         {
+            // The sounds of a closed game are finalized before this game's sound starts, whose
+            // sources would otherwise share their numbers.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Game = new AbcGame();
             keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Frame();
             // The figures load on a background thread, whose textures are made in the game's frames;
@@ -41,8 +47,7 @@ namespace AbcFun.Tests
         public Avatar Avatar => Get<Avatar>(Game, "avatar");
         public Tip Tip => Get<Tip>(Game, "tip");
         public int CurrentPlate => Get<int>(Game, "currentPlate");
-        public Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> Figures =>
-            Get<Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>>(Game, "figures");
+        public Dictionary<string, Texture2D> Figures => Get<Dictionary<string, Texture2D>>(Game, "figures");
 
         public static T Get<T>(object owner, string field)
         {
