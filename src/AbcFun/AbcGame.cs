@@ -280,6 +280,9 @@ namespace AbcFun
             avatar.Visible = false;
             currentParticle = spawners;
             moveRight();
+            // A walk the trial refuses leaves the character where it stands, shown again.
+            if (direction == 0)
+                avatar.Visible = true;
             timer.Reset();
         }
         /// <summary>
@@ -462,6 +465,7 @@ namespace AbcFun
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void Update(GameTime gameTime)
         {
+            audioEngine.Update();
             // During the song normal input and movement are skipped; plates rise one by one as
             // their gate time is reached.
             if (resetting)

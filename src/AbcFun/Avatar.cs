@@ -113,7 +113,8 @@ namespace AbcFun
 
 
             // A renderer may not exist yet. LoadAvatar leaves it null until a gamer is signed in
-            // or 3 seconds have passed, so this block runs again on each such frame.
+            // or 3 seconds have passed, so this block runs again on each such frame; the cue
+            // plays only on the frame the renderer arrives.
             if (avatarRenderer == null)
             {
                 LoadAvatar(gameTime);
@@ -125,7 +126,7 @@ namespace AbcFun
                 // get sound cue from bank.
                 avatarCue = (Game as AbcGame).soundBank.GetCue("avatar");
 
-                if (Visible)
+                if (Visible && avatarRenderer != null)
                     avatarCue.Play();
             }
             currentAnimation.Update(gameTime.ElapsedGameTime, true);

@@ -122,6 +122,8 @@ namespace AbcFun.Tests
 
             player.Walk(Keys.Left);
             Assert.Equal(0, player.CurrentPlate);
+            // The audio engine lets go of the word once it has ended.
+            Assert.DoesNotContain(word, Player.Get<List<Cue>>(Player.Get<AudioEngine>(player.Game, "audioEngine"), "ActiveCues"));
             Assert.Equal("avatar", Player.Get<Cue>(player.Game, "figureCue").Name);
             Assert.Null(Player.Get<object>(player.Game, "currentFigure"));
             player.Walk(Keys.Left);
@@ -270,10 +272,13 @@ namespace AbcFun.Tests
             player.StartPlay();
             Avatar avatar = player.Avatar;
             Assert.Null(Player.Get<AvatarRenderer>(avatar, "avatarRenderer"));
+            // The avatar's greeting waits for the avatar.
+            Assert.False(Player.Get<Cue>(avatar, "avatarCue").IsPlaying);
 
             player.Run(3);
             AvatarRenderer renderer = Player.Get<AvatarRenderer>(avatar, "avatarRenderer");
             Assert.NotNull(renderer);
+            Assert.Equal("avatar", Player.Get<Cue>(avatar, "avatarCue").Name);
             Assert.Equal(player.Game.camera.Position.X - 0.5f, renderer.World.Translation.X, 3);
             Matrix[] bones = Animation(avatar).BoneTransforms.ToArray();
             player.Run(0.5);
