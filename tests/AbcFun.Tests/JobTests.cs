@@ -123,7 +123,7 @@ namespace AbcFun.Tests
             player.Walk(Keys.Left);
             Assert.Equal(0, player.CurrentPlate);
             // The audio engine lets go of the word once it has ended.
-            Assert.DoesNotContain(word, Player.Get<List<Cue>>(Player.Get<AudioEngine>(player.Game, "audioEngine"), "ActiveCues"));
+            Assert.DoesNotContain(word, player.ActiveCues);
             Assert.Equal("avatar", Player.Get<Cue>(player.Game, "figureCue").Name);
             Assert.Null(Player.Get<object>(player.Game, "currentFigure"));
             player.Walk(Keys.Left);
@@ -225,8 +225,7 @@ namespace AbcFun.Tests
                 player.RunUntil(() => Player.Get<bool>(player.Game, "resetting"), 16);
                 Assert.Equal(new Vector3(2.4f, -2.4f, -2.5f), cubes[9].position);
                 Assert.Equal(new Vector3(4 * 1.2f, -4.8f, -2.5f), cubes[25].position);
-                AudioEngine audio = Player.Get<AudioEngine>(player.Game, "audioEngine");
-                Assert.Contains("Final en-US", Player.Get<List<Cue>>(audio, "ActiveCues").Select(cue => cue.Name));
+                Assert.Contains("Final en-US", player.ActiveCues.Select(cue => cue.Name));
 
                 player.Run(1.2);
                 Assert.Equal(new Vector3(3.6f, -3, 7), player.Game.camera.Position);

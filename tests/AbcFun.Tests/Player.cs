@@ -48,6 +48,10 @@ namespace AbcFun.Tests
         public Tip Tip => Get<Tip>(Game, "tip");
         public int CurrentPlate => Get<int>(Game, "currentPlate");
         public Dictionary<string, Texture2D> Figures => Get<Dictionary<string, Texture2D>>(Game, "figures");
+        /// <summary>
+        /// The cues the game's audio engine still holds as playing.
+        /// </summary>
+        public List<Cue> ActiveCues => Get<List<Cue>>(Get<AudioEngine>(Game, "audioEngine"), "ActiveCues");
 
         public static T Get<T>(object owner, string field)
         {
