@@ -22,7 +22,7 @@ namespace AbcFun
 
         Tweener hideTweener;
 
-        private int rnd;
+        private int tipIndex;
         private Rectangle drawRect;
 
         public Tip(Game game)
@@ -55,12 +55,12 @@ namespace AbcFun
             tips.Add(Game.Content.Load<Texture2D>("Banners/demo_stop"));
             tips.Add(Game.Content.Load<Texture2D>("Banners/signIn"));
 
-            int TSWidth, CurWidth;
-            TSWidth = GraphicsDevice.Viewport.TitleSafeArea.Width;
+            int titleSafeWidth, bannerHeight;
+            titleSafeWidth = GraphicsDevice.Viewport.TitleSafeArea.Width;
             // The banner height is 14.7% of the title-safe width. For example, a width of 1000
             // gives 147, and the rectangle ends at the title-safe height.
-            CurWidth = (int)(0.147f * TSWidth);
-            drawRect = new Rectangle(GraphicsDevice.Viewport.TitleSafeArea.Left, GraphicsDevice.Viewport.TitleSafeArea.Height - CurWidth, GraphicsDevice.Viewport.TitleSafeArea.Width, CurWidth);
+            bannerHeight = (int)(0.147f * titleSafeWidth);
+            drawRect = new Rectangle(GraphicsDevice.Viewport.TitleSafeArea.Left, GraphicsDevice.Viewport.TitleSafeArea.Height - bannerHeight, GraphicsDevice.Viewport.TitleSafeArea.Width, bannerHeight);
 
         }
 
@@ -71,21 +71,21 @@ namespace AbcFun
             hideTweener.Reset();
             hideTweener.Start();
             // Next(3) yields 0, 1 or 2: the a, b or x banner.
-            rnd = AbcGame.Random.Next(3);
+            tipIndex = AbcGame.Random.Next(3);
             Showing = true;
         }
         public void ShowDemoStop()
         {
             hideTweener.Reset();
             hideTweener.Start();
-            rnd = 5;
+            tipIndex = 5;
             Showing = true;
         }
         public void ShowBuyWarning()
         {
             hideTweener.Reset();
             hideTweener.Start();
-            rnd = 6;
+            tipIndex = 6;
             Showing = true;
         }
         
@@ -102,7 +102,7 @@ namespace AbcFun
 
             (Game as AbcGame).SpriteBatch.Begin();
 
-            (Game as AbcGame).SpriteBatch.Draw(tips[rnd], drawRect, semiWhite);
+            (Game as AbcGame).SpriteBatch.Draw(tips[tipIndex], drawRect, semiWhite);
 
             (Game as AbcGame).SpriteBatch.End();
         }

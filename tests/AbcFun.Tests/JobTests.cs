@@ -79,7 +79,7 @@ namespace AbcFun.Tests
             player.Press(Keys.Enter);
             Tip banner = Player.Get<Tip>(player.Menu, "loginTip");
             Assert.True(banner.Showing);
-            Assert.Equal(6, Player.Get<int>(banner, "rnd"));
+            Assert.Equal(6, Player.Get<int>(banner, "tipIndex"));
             player.Run(3.2);
             Assert.False(banner.Showing);
             Assert.Contains(player.Menu, player.Game.Components);
@@ -142,7 +142,7 @@ namespace AbcFun.Tests
 
             player.Press(Keys.Right);
             Assert.True(player.Tip.Showing);
-            Assert.Equal(5, Player.Get<int>(player.Tip, "rnd"));
+            Assert.Equal(5, Player.Get<int>(player.Tip, "tipIndex"));
             player.Run(1.2);
             Assert.Equal(4, player.CurrentPlate);
             Assert.Equal(4.8f, player.Game.camera.Position.X, 3);
@@ -194,7 +194,7 @@ namespace AbcFun.Tests
 
             player.Run(5);
             Assert.True(player.Tip.Showing);
-            Assert.InRange(Player.Get<int>(player.Tip, "rnd"), 0, 2);
+            Assert.InRange(Player.Get<int>(player.Tip, "tipIndex"), 0, 2);
 
             player.Run(5);
             Assert.False(avatar.Visible);
