@@ -477,11 +477,11 @@ namespace AbcFun
                 {
                     checkTweener(index);
                 }
-                foreach (var tweenr in resetTweeners)
+                foreach (var plateTweener in resetTweeners)
                 {
-                    if (tweenr != null)
+                    if (plateTweener != null)
                     {
-                        tweenr.Update(gameTime);
+                        plateTweener.Update(gameTime);
                     }
                 }
                 for (int i = 0; i < plates.Count; i++)
@@ -540,7 +540,6 @@ namespace AbcFun
                     }
                 }
             }
-            GamePadState gpState = GamePad.GetState(PlayerIndex.One);
             if ((inputManager.CheckButton(Buttons.Start)) ||
                 (Keyboard.GetState().IsKeyUp(Keys.Escape) && prevKeybState.IsKeyDown(Keys.Escape)))
             {
@@ -667,7 +666,7 @@ namespace AbcFun
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void Draw(GameTime gameTime)
         {
-            base.GraphicsDevice.Clear(Color.Black);
+            GraphicsDevice.Clear(Color.Black);
 
             if (Components.Contains(menu))
             {
@@ -677,7 +676,7 @@ namespace AbcFun
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
             spriteBatch.Draw(bg, clientRect, Color.White);
             spriteBatch.End();
-            base.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
 
             base.Draw(gameTime);
