@@ -36,7 +36,7 @@ namespace AbcFun
         /// <summary>
         /// The avatar's animation transforms for current key-frame.
         /// </summary>
-        List<Matrix> finalBoneTransforms = new List<Matrix>(71);
+        List<Matrix> finalBoneTransforms = new List<Matrix>(CustomAvatarAnimationPlayer.BoneCount);
 
         // random animation responsible for avatar!
         Random random;
@@ -184,8 +184,7 @@ namespace AbcFun
 
         private void LoadAvatar(GameTime gameTime)
         {
-            bool result = TryToLoadUserAvatar();
-            if (!result)
+            if (!TryToLoadUserAvatar())
             {                
                 // The random avatar waits until 3 seconds of game time have passed, which leaves
                 // time for a sign-in.
